@@ -44,32 +44,32 @@ namespace WinSIG
 			{
 				if (s.coreOptions != null)
 				{
-					returnList.AddRange(WinSigShared.parseForErrors(WinSigShared.parseCoreOptions(s.coreOptions), out parseErrors));
+					returnList.AddRange(WinSigShared.parseForErrors(WinSigShared.parseCoreOptions(s.coreOptions), ref parseErrors));
 				}
 
 				if (s.wmiQueriesToRun != null)
 				{
-					returnList.AddRange(WinSigShared.parseForErrors(WinSigShared.parseWmiQueries(s.wmiQueriesToRun), out parseErrors));
+					returnList.AddRange(WinSigShared.parseForErrors(WinSigShared.parseWmiQueries(s.wmiQueriesToRun), ref parseErrors));
 				}
 
 				if (s.registryEntriesToGather != null)
 				{
-					returnList.AddRange(WinSigShared.parseForErrors(WinSigShared.parseRegistryQueries(s.registryEntriesToGather), out parseErrors));
+					returnList.AddRange(WinSigShared.parseForErrors(WinSigShared.parseRegistryQueries(s.registryEntriesToGather), ref parseErrors));
 				}
 
 				if (s.cmdToRun != null)
 				{
-					returnList.AddRange(WinSigShared.parseForErrors(WinSigShared.parseCmdQueries(s.cmdToRun), out parseErrors));
+					returnList.AddRange(WinSigShared.parseForErrors(WinSigShared.parseCmdQueries(s.cmdToRun), ref parseErrors));
 				}
 
 				if (s.logFilesToGather != null)
 				{
-					returnList.AddRange(WinSigShared.parseForErrors(WinSigShared.parseLogFiles(s.logFilesToGather), out parseErrors));
+					returnList.AddRange(WinSigShared.parseForErrors(WinSigShared.parseLogFiles(s.logFilesToGather), ref parseErrors));
 				}
 
 				if (s.fileEnumSettings != null)
 				{
-					returnList.AddRange(WinSigShared.parseForErrors(WinSigShared.parseFileEnum(s.fileEnumSettings), out parseErrors));
+					returnList.AddRange(WinSigShared.parseForErrors(WinSigShared.parseFileEnum(s.fileEnumSettings), ref parseErrors));
 				}
 			}
 
@@ -96,7 +96,10 @@ namespace WinSIG
 
 			if (parseErrors != null)
 			{
-				errorInfo = String.Join("\n", parseErrors);
+				foreach (string parseError in parseErrors)
+				{
+					errorInfo += parseError + "\n";
+				}
 			}
 		}
 

@@ -11,7 +11,7 @@ namespace WinSIG.HelperClasses
         /// A relative path, so it resolves against the current working directory, not the
         /// executable's folder.
         /// </summary>
-        public const string settingsFile = @"MiscFiles\settings.xml";
+        public const string settingsFile = @"MiscFiles/settings.xml";
         public static string[] settingsIndex;
         public static settingsXMLReader.QuerySettings[] myApplicationSettings;
 
