@@ -183,7 +183,7 @@ namespace WinSIG.HelperClasses
         public static string[] getOperatingSystemInformation()
         {
             List<string> returnList = new List<string>();
-            returnList.Add("Processor Information");
+            returnList.Add("Operating System Information");
             returnList.AddRange(getCustomWmiQuery("SELECT * FROM WIN32_OPERATINGSYSTEM",
                                 new string[12] { "Name", "Version", "Primary", "WindowsDirectory", "InstallDate", 
                                                  "ServicePackMajorVersion", "ServicePackMinorVersion", 
