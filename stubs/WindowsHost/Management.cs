@@ -66,6 +66,12 @@ namespace System.Management
         {
             return items.GetEnumerator();
         }
+
+        /// <summary>The property of that name in any letter case, or null.</summary>
+        internal PropertyData Find(string name)
+        {
+            return items.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
     }
 
     public class ManagementObject
@@ -110,7 +116,7 @@ namespace System.Management
                 {
                     Get();
                 }
-                PropertyData p = Properties.items.FirstOrDefault(d => string.Equals(d.Name, propertyName, StringComparison.OrdinalIgnoreCase));
+                PropertyData p = Properties.Find(propertyName);
                 if (p == null)
                 {
                     throw new ManagementException(ManagementStatus.NotFound, "Not found: " + propertyName);
@@ -204,7 +210,7 @@ namespace System.Management
 
         internal static bool Matches(ManagementObject o, string property, string value)
         {
-            PropertyData p = o.Properties.items.FirstOrDefault(d => string.Equals(d.Name, property, StringComparison.OrdinalIgnoreCase));
+            PropertyData p = o.Properties.Find(property);
             return p != null && p.Value != null && string.Equals(p.Value.ToString(), value, StringComparison.OrdinalIgnoreCase);
         }
 
