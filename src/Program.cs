@@ -26,7 +26,7 @@ namespace WinSIG
                 string outFile = null;
                 string settingsFile = null;
 
-                // Exactly two arguments are accepted. Each must start with /S: or /O: in any
+                // Exactly two arguments are accepted, one starting with /S: and one with /O: in any
                 // letter case, otherwise the help box is shown and nothing runs.
                 if (args.Length == 2)
                 {
@@ -47,9 +47,13 @@ namespace WinSIG
                             showCmdLineHelp = true;
                         }
                     }
-                    if (!showCmdLineHelp)
+                    if (!showCmdLineHelp && settingsFile != null && outFile != null)
                     {
                         runProgramFromCmdLine = true;
+                    }
+                    else
+                    {
+                        showCmdLineHelp = true;
                     }
                 }
                 else

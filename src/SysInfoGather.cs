@@ -723,7 +723,7 @@ namespace WinSIG
 
                 if (errors != null && String.Join("", errors).Trim().Length > 0)
                 {
-                    string errorMsg = String.Join("\n", errors);
+                    string errorMsg = System.Net.WebUtility.HtmlEncode(String.Join("\n", errors));
                     displayErrorOnPage(errorMsg);
                 }
             }
@@ -845,26 +845,41 @@ namespace WinSIG
                 clearAllScreens();
                 //display contents of file
                 string fileName = openFileDialog1.FileName;
-                FileStream myFile = new FileStream(fileName, FileMode.Open, FileAccess.Read);
-                GZipStream myDecompressedStream = new GZipStream(myFile, CompressionMode.Decompress, false);
+                FileStream myFile = null;
+                GZipStream myDecompressedStream = null;
 
                 byte[] data;
                 // Get a UTF8 encoder (note: access this only through the static property)
                 System.Text.Encoding enc = System.Text.Encoding.UTF8;
                 string readInData = "";
 
-                //read the uncompressed data into a buffer that grows as the data is read.
-                using (MemoryStream decompressedData = new MemoryStream())
+                try
                 {
-                    myDecompressedStream.CopyTo(decompressedData);
-                    data = decompressedData.ToArray();
+                    myFile = new FileStream(fileName, FileMode.Open, FileAccess.Read);
+                    myDecompressedStream = new GZipStream(myFile, CompressionMode.Decompress, false);
+                    //read the uncompressed data into a buffer that grows as the data is read.
+                    using (MemoryStream decompressedData = new MemoryStream())
+                    {
+                        myDecompressedStream.CopyTo(decompressedData);
+                        data = decompressedData.ToArray();
+                    }
+                    //convert to a string
+                    readInData += enc.GetString(data, 0, data.Length);
                 }
-                //convert to a string
-                readInData += enc.GetString(data, 0, data.Length);
-
-                //close all streams.
-                myDecompressedStream.Close();
-                myFile.Close();
+                catch (Exception err)
+                {
+                    displayErrorOnPage(err);
+                    updateStatus("Error while opening file: " + err.Message);
+                    return;
+                }
+                finally
+                {
+                    //close all streams.
+                    if (myDecompressedStream != null)
+                        myDecompressedStream.Close();
+                    if (myFile != null)
+                        myFile.Close();
+                }
                 //If there was an error reading in the data we likely won't be able to split the string so
                 //we will put it under its own try statement.
                 string[] splitInfo;
@@ -1102,7 +1117,8 @@ namespace WinSIG
                         saveFile();
                         break;
                     case Keys.E:
-                        doEvaluation();
+                        if (e.Control)
+                            doEvaluation();
                         break;
                     case Keys.F4:
                         Close();

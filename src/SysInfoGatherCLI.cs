@@ -98,7 +98,7 @@ namespace WinSIG
 			{
 				foreach (string parseError in parseErrors)
 				{
-					errorInfo += parseError + "\n";
+					errorInfo += System.Net.WebUtility.HtmlEncode(parseError) + "\n";
 				}
 			}
 		}

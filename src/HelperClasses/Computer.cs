@@ -83,6 +83,7 @@ namespace WinSIG.HelperClasses
             {
                 returnList.Add("Requested Node, Requested Value Name, Value, Value Type");
                 returnList.AddRange(returnRegistryInformation(rk, value));
+                rk.Close();
             }
             catch (System.Exception ex)
             {
@@ -128,6 +129,7 @@ namespace WinSIG.HelperClasses
                     returnList.Add("Error: Method (" + ex.TargetSite + ") caused exception (type: " + ex.GetType() + ").\n " +
                         "\t" + ex.Message + "\nStack Trace:\n" + ex.StackTrace + "");
                 }
+                proc.Dispose();
             }
             return returnList.ToArray();
         }
@@ -294,7 +296,10 @@ namespace WinSIG.HelperClasses
                     PropertyDataCollection pdc = mo.Properties;
                     foreach (PropertyData p in pdc)
                     {
-                        rv.Add(p.Name);
+                        if (!rv.Contains(p.Name))
+                        {
+                            rv.Add(p.Name);
+                        }
                     }
                 }
 
@@ -378,14 +383,16 @@ namespace WinSIG.HelperClasses
                 returnList.Add("The WMI query executed returned 0 results. Please check the query and try again.");
             }
 
+            moc.Dispose();
+            oSearch.Dispose();
             return returnList.ToArray();
         }
 
         /// <summary>
-        /// Method to capture the output of the execution of the given cmd shell command into a string. Setup to not display a cmd prompt, so processes that
-        /// require interaction won't work.
+        /// Method to capture the output of the execution of the given program into a string. The program is started directly with the arguments,
+        /// not through a command shell, and without a window, so processes that require interaction won't work.
         /// </summary>
-        /// <param name="cmdToRun">The cmd prompt command to run.</param>
+        /// <param name="cmdToRun">The program to run.</param>
         /// <returns></returns>
         public static string getCommandOutput(string processToStart, string processArguments = null)
         {
@@ -414,14 +421,7 @@ namespace WinSIG.HelperClasses
 
             try
             {
-                string procToRun = processToStart; 
-                
-                if (processArguments != null)
-                {
-                    procToRun += " " + processArguments;
-                }
-
-                ProcessStartInfo procStartInfo = new ProcessStartInfo("cmd", "/c " + procToRun);
+                ProcessStartInfo procStartInfo = new ProcessStartInfo(processToStart, processArguments);
                 procStartInfo.RedirectStandardOutput = true;
                 procStartInfo.UseShellExecute = false;
                 procStartInfo.CreateNoWindow = true;
@@ -434,6 +434,8 @@ namespace WinSIG.HelperClasses
                 // reading to the end of its redirected stream.
                 string output = process.StandardOutput.ReadToEnd();
                 stringOutput = output;
+                process.WaitForExit();
+                process.Close();
             }
             catch (System.Exception e)
             {
@@ -630,7 +632,10 @@ namespace WinSIG.HelperClasses
                 string[] valNames = node.GetSubKeyNames();
                 foreach (string nodeName in valNames)
                 {
-                    returnString.AddRange(returnRegistryInformation(node.OpenSubKey(nodeName), value));
+                    using (RegistryKey subKey = node.OpenSubKey(nodeName))
+                    {
+                        returnString.AddRange(returnRegistryInformation(subKey, value));
+                    }
                 }
             }
 
@@ -651,6 +656,10 @@ namespace WinSIG.HelperClasses
                         {
                             returnValue = convRegValueToHTMLString((string)node.GetValue(valueName));
                         }
+                        else if (regValueType == "MultiString")
+                        {
+                            returnValue = convRegValueToHTMLString(String.Join("; ", (string[])node.GetValue(valueName)));
+                        }
                         else
                         {
                             returnValue = node.GetValue(valueName).ToString();
@@ -667,7 +676,10 @@ namespace WinSIG.HelperClasses
                 {
                     // Since we delimit things with comma's to display it in a list, this will destory registry values that have comma's in them.
                     // To negate this, we just replace the comma with the unicode character representation, which is %44.
-                    returnString.Add(node + "," + value + "," + node.GetValue(value).ToString().Replace(",", "%44") + "," + node.GetValueKind(value));
+                    if (node.GetValue(value) != null)
+                    {
+                        returnString.Add(node + "," + value + "," + node.GetValue(value).ToString().Replace(",", "%44") + "," + node.GetValueKind(value));
+                    }
                 }
             }
 
@@ -686,19 +698,18 @@ namespace WinSIG.HelperClasses
         /// <returns></returns>
         private static string convRegValueToHTMLString(string regValue)
         {
-            ASCIIEncoding ae = new ASCIIEncoding();
-            return convRegValueToHTMLString(ae.GetBytes(regValue));
+            return convRegValueToHTMLString(Encoding.Unicode.GetBytes(regValue), Encoding.Unicode);
         }
 
         /// <summary>
         /// Internal method to return a Registry string converted to an HTML type string.
         /// </summary>
         /// <param name="regValue">Registry value as a byte array.</param>
+        /// <param name="encoding">How the bytes make characters; each byte is one character when none is given.</param>
         /// <returns></returns>
-        private static string convRegValueToHTMLString(byte[] regValue)
+        private static string convRegValueToHTMLString(byte[] regValue, Encoding encoding = null)
         {
-            ASCIIEncoding ae = new ASCIIEncoding();
-            char[] chars = ae.GetChars(regValue);
+            char[] chars = (encoding ?? Encoding.GetEncoding(28591)).GetChars(regValue);
             string[] charArr = new string[chars.Length];
 
             // Convert the ascii characters to unicode strings.

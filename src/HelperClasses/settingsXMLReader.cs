@@ -39,11 +39,13 @@ namespace WinSIG.HelperClasses
 
             List<AppSettings> myRetVals = new List<AppSettings>();
 
-            // Parse the file and read each of the nodes.
+            // Parse the file and read each of the nodes. The using closes the file when a read throws.
+            using (reader)
             while (reader.Read())
             {
-                // If we encounter a querySetting, then continue with this
-                if (reader.NodeType == XmlNodeType.Element && reader.Name == mainAppSettings)
+                // If we encounter a querySetting, then continue with this. An empty appsettings
+                // element written as a self-closing tag has no tabs to read.
+                if (reader.NodeType == XmlNodeType.Element && reader.Name == mainAppSettings && !reader.IsEmptyElement)
                 {
                     // Each pass reads one node and adds one entry, even when the node is not a tab
                     // element. End tags, text and unknown elements therefore also add an
@@ -54,8 +56,7 @@ namespace WinSIG.HelperClasses
                     {
                         AppSettings setting = new AppSettings();
                         // This advances before the name is checked, so the appsettings start tag
-                        // itself never becomes an entry. If the file ends inside the block, Read
-                        // returns false with an empty Name, and the loop never exits.
+                        // itself never becomes an entry.
                         reader.Read();
                         switch (reader.Name)
                         {
@@ -84,7 +85,6 @@ namespace WinSIG.HelperClasses
                     } while (reader.Name != mainAppSettings);
                 }
             }
-            reader.Close();
 
             return myRetVals.ToArray();
         }
@@ -112,7 +112,8 @@ namespace WinSIG.HelperClasses
             bool inMainSettings = false;
             List<QuerySettings> myRetVals = new List<QuerySettings>();
 
-            // Parse the file and read each of the nodes.
+            // Parse the file and read each of the nodes. The using closes the file when a read throws.
+            using (reader)
             while (reader.Read())
             {
                 if (reader.NodeType == XmlNodeType.Element)
@@ -143,8 +144,9 @@ namespace WinSIG.HelperClasses
                                 // readSettings advances the shared reader up to this tab's closing
                                 // tag. The outer while then continues from the node after it. An
                                 // empty tab element written as a self-closing tag has no closing
-                                // tag, so readSettings would read on into the following elements.
-                                readSettings(ref reader, ref settings, reader.Name);
+                                // tag and no entries, so it is not read further.
+                                if (!reader.IsEmptyElement)
+                                    readSettings(ref reader, ref settings, reader.Name);
                             }
                             else if (inMainSettings && reader.GetAttribute("enabled") == "false")
                             {
@@ -164,7 +166,6 @@ namespace WinSIG.HelperClasses
                         inMainSettings = false;
                 }
             }
-            reader.Close();
 
             return myRetVals.ToArray();
         }

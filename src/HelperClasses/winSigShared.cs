@@ -31,6 +31,7 @@ namespace WinSIG.HelperClasses
                 // One Read of the whole length. The int cast limits this to files under 2 GB.
                 infile.Read(b, 0, (int)infile.Length);
             }
+            File.Delete(temp);
 
             // FileMode.Create replaces any existing file. The GZipStream is disposed before the
             // FileStream, which writes the gzip trailer before the file closes.
@@ -244,8 +245,8 @@ namespace WinSIG.HelperClasses
 
         /// <summary>
         /// Markers are recognised only as whole entries. Each opening marker collects lines until
-        /// its closing marker, and the block is rendered as a unit. Lines outside blocks are copied
-        /// unchanged. The result is joined with "\n".
+        /// its closing marker, and the block is rendered as a unit; the lines of a pre block are
+        /// HTML-encoded. Lines outside blocks are copied unchanged. The result is joined with "\n".
         /// </summary>
         public static string convStringToHTML(string[] myInfo)
         {
@@ -268,7 +269,7 @@ namespace WinSIG.HelperClasses
                             }
                             else
                             {
-                                outputString.Add(myInfo[i]);
+                                outputString.Add(System.Net.WebUtility.HtmlEncode(myInfo[i]));
                             }
                         } while (isInNonTableSection);
                         outputString.Add("</pre>");
@@ -347,6 +348,7 @@ namespace WinSIG.HelperClasses
                 else
                 {
                     rtnValue += tableClose + "<b>" + i + "</b>" + tableOpen;
+                    continue;
                 }
 
                 if (splitData[1] != null)

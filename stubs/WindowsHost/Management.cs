@@ -126,7 +126,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         private readonly List<ManagementObject> objects;
 
@@ -144,9 +144,14 @@ namespace System.Management
         {
             return objects.GetEnumerator();
         }
+
+        /// <summary>The repository's instances are plain objects, so there is nothing to release.</summary>
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly ObjectQuery query;
 
@@ -189,6 +194,11 @@ namespace System.Management
                 .Select(o => props == "*" ? o : new ManagementObject(o.ClassName, new PropertyDataCollection(
                     o.Properties.items.Where(p => selected.Contains(p.Name, StringComparer.OrdinalIgnoreCase)))))
                 .ToList());
+        }
+
+        /// <summary>The query is answered from a file that Get has already closed, so there is nothing to release.</summary>
+        public void Dispose()
+        {
         }
     }
 

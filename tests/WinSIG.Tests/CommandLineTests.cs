@@ -12,16 +12,16 @@ namespace WinSIG.Tests
         {
             using (var dir = new TestFolder())
             {
-                dir.Write("app.log", "alpha\nbeta\ngamma\n");
+                dir.Write("app.log", "alpha\nbeta\nError: a<b\nx<y\n");
                 dir.Write("files/notes.txt", "n");
                 dir.Write("files/other.log", "o");
                 string settings = dir.Settings("",
                     "<displayTab1 enabled=\"false\"><processor enabled=\"true\"/></displayTab1>" +
                     "<displayTab2 enabled=\"true\"><getprocesslist enabled=\"true\"/></displayTab2>" +
                     "<displayTab3 enabled=\"true\"><key node=\"HKLM\\SOFTWARE\\WinSigNoSuchKey\" value=\"x\"/></displayTab3>" +
-                    "<displayTab4 enabled=\"true\"><file filepath=\"" + dir.Path + "/app.log\" maxsize=\"6\"/>" +
+                    "<displayTab4 enabled=\"true\"><file filepath=\"" + dir.Path + "/app.log\" maxsize=\"15\"/>" +
                     "<file filepath=\"" + dir.Path + "/missing.log\" maxsize=\"0\"/></displayTab4>" +
-                    "<displayTab5 enabled=\"true\"><enumfile path=\"" + dir.Path + "/files\" file=\"*.txt\"/></displayTab5>");
+                    "<displayTab5 enabled=\"true\"><runcmd bin=\"msiexec\"/><enumfile path=\"" + dir.Path + "/files\" file=\"*.txt\"/></displayTab5>");
                 string output = Path.Combine(dir.Path, "out");
 
                 typeof(WinSigShared).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "/S:" + settings, "/o:" + output } });
@@ -36,11 +36,13 @@ namespace WinSIG.Tests
                 Assert.Contains("notes.txt", misc);
                 Assert.DoesNotContain("other.log", misc);
                 string logs = saved.Substring(tab4, errors - tab4);
-                Assert.Contains("<pre>\nFile: " + dir.Path + "/app.log\ngamma\n", logs);
+                Assert.Contains("<pre>\nFile: " + dir.Path + "/app.log\nx&lt;y\n", logs);
                 Assert.DoesNotContain("beta", logs);
                 string errorPart = saved.Substring(errors);
                 Assert.Contains("returnRegistryInformation", errorPart);
                 Assert.Contains("Filepath given does not exist.", errorPart);
+                Assert.Contains("(msiexec) is not permitted for use.", errorPart);
+                Assert.Contains("\nError: a&lt;b\n", errorPart);
             }
         }
     }

@@ -19,7 +19,7 @@ namespace WinSIG.Tests
 
         private Form Open(string appSettings, string sysinfo = null)
         {
-            dir.Write("app.log", "first line\nsecond line\n");
+            dir.Write("app.log", "first line\nsecond line\nError: x<y\n");
             dir.Settings(appSettings, sysinfo ??
                 "<displayTab1 enabled=\"true\"><runcmd bin=\"echo\" arguments=\"sys-page\"/></displayTab1>" +
                 "<displayTab2 enabled=\"true\"><getprocesslist enabled=\"true\"/></displayTab2>" +
@@ -91,6 +91,7 @@ namespace WinSIG.Tests
             Assert.Contains("first line\nsecond line", Page("logFileBrowser"));
             Assert.Contains("returnRegistryInformation", Page("errorInfoBrowser"));
             Assert.Contains("Filepath given does not exist.", Page("errorInfoBrowser"));
+            Assert.Contains("Error: x&lt;y", Page("errorInfoBrowser"));
         }
 
         [Fact]
@@ -170,6 +171,12 @@ namespace WinSIG.Tests
             {
                 Assert.Contains(before[i], Page(Pages[i]));
             }
+
+            Field<OpenFileDialog>("openFileDialog1").FileName = dir.Write("plain.tgz", "not compressed");
+            AcceptNextDialog();
+            Click("openToolStripMenuItem_Click");
+
+            Assert.StartsWith("Error while opening file: ", Field<TextBox>("statusBar").Text);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using WinSIG.HelperClasses;
 using Xunit;
 
@@ -72,6 +73,22 @@ namespace WinSIG.Tests
             {
                 Assert.False(disabled.enabled);
                 Assert.Null(disabled.coreOptions);
+            }
+        }
+
+        [Fact]
+        public async Task SelfClosingTabsAndAppSettingsEndTheirBlock()
+        {
+            using (var dir = new TestFolder())
+            {
+                string file = dir.Write("settings.xml", "<winsig><appsettings/><sysinfo_settings><displayTab1 enabled=\"true\"/>" +
+                    "<displayTab2 enabled=\"true\"><memory enabled=\"true\"/></displayTab2><displayTab3 enabled=\"true\"/></sysinfo_settings></winsig>");
+                var load = Task.Run(() => new object[] { settingsXMLReader.getApplicationSettingsFromFile(file), settingsXMLReader.getSettingsFromFile(file) });
+                Assert.Same(load, await Task.WhenAny(load, Task.Delay(10000)));
+                var settings = (settingsXMLReader.QuerySettings[])(await load)[1];
+                Assert.Equal(new[] { "displayTab1:True:0", "displayTab2:True:1", "displayTab3:True:0" },
+                    settings.Select(s => s.settingName + ":" + s.enabled + ":" + (s.coreOptions == null ? 0 : s.coreOptions.Length)));
+                Assert.Empty((settingsXMLReader.AppSettings[])(await load)[0]);
             }
         }
 

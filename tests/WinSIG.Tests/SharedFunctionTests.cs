@@ -12,11 +12,11 @@ namespace WinSIG.Tests
         public void ConvStringToHtmlRendersEachBlockKindAndCopiesOtherLines()
         {
             string html = WinSigShared.convStringToHTML(new[] {
-                "plain", "<parsepre>", "a", "b", "</parsepre>",
+                "plain", "<parsepre>", "a", "b<c", "</parsepre>",
                 "<parseini>", "k=v", "</parseini>",
                 "<parsecsv>", "H1,H2", "</parsecsv>" });
 
-            Assert.Equal("plain\n<pre>\na\nb\n</pre>\n" +
+            Assert.Equal("plain\n<pre>\na\nb&lt;c\n</pre>\n" +
                 Open + "<tr><td width = 45%><b>k</b></td><td>v</td></tr>" + Close + "\n" +
                 Open + "<tr><td><b>H1</b></td><td><b>H2</b></td></tr>", html);
         }
@@ -29,7 +29,7 @@ namespace WinSIG.Tests
             Assert.Equal(Open + Close + "<b>WMI Query: SELECT * FROM X</b>" + Open +
                 "<tr><td width = 45%><b>a</b></td><td>b</td></tr>" +
                 "<tr><td width = 45%><b>d</b></td><td>e</td></tr>" +
-                Close + "<b>Heading</b>" + Open + Close + Open + "<tr><td = 100%><b></b></td></tr>" + Close, html);
+                Close + "<b>Heading</b>" + Open + Close, html);
         }
 
         [Fact]

@@ -56,19 +56,22 @@ namespace WinSIG.Tests
         [Fact]
         public void WmiQueriesGiveTheAskedValuesOrAllOfThem()
         {
-            Repository("<Win32_Thing><Name>one</Name><Codes type='UInt16[]'><v>1</v></Codes><Empty/></Win32_Thing>");
+            Repository("<Win32_Thing><Name>one</Name><Codes type='UInt16[]'><v>1</v></Codes><Empty/></Win32_Thing>" +
+                "<Win32_Thing><Name>two</Name><Codes type='UInt16[]'><v>2</v></Codes><Empty/></Win32_Thing>");
             string[] errors = null;
             string[] lines = WinSigShared.parseForErrors(WinSigShared.parseWmiQueries(new[] {
                 new settingsXMLReader.WmiQueries { queryCommand = "select Name, Empty from WIN32_THING", returnValues = new[] { "Name", "Empty", "Codes" } },
                 new settingsXMLReader.WmiQueries { queryCommand = "SELECT * FROM Win32_Thing", returnValues = new[] { "all" } },
-                new settingsXMLReader.WmiQueries { queryCommand = "SELECT * FROM Win32_Thing WHERE Name = 'two'", returnValues = new[] { "Name" } } }), ref errors);
+                new settingsXMLReader.WmiQueries { queryCommand = "SELECT * FROM Win32_Thing WHERE Name = 'three'", returnValues = new[] { "Name" } } }), ref errors);
 
             Assert.Equal(new[] { "<parseini>",
                 "WMI Query: select Name, Empty from WIN32_THING", "Name=one", "Empty=Property does not exist", "Codes=Value Not Found",
-                "WMI Query: SELECT * FROM Win32_Thing", "Name=one", "Empty=Property does not exist",
-                "WMI Query: SELECT * FROM Win32_Thing WHERE Name = 'two'", "The WMI query executed returned 0 results. Please check the query and try again.",
+                "Name=two", "Empty=Property does not exist", "Codes=Value Not Found",
+                "WMI Query: SELECT * FROM Win32_Thing", "Name=one", "Empty=Property does not exist", "Name=two", "Empty=Property does not exist",
+                "WMI Query: SELECT * FROM Win32_Thing WHERE Name = 'three'", "The WMI query executed returned 0 results. Please check the query and try again.",
                 "</parseini>" }, lines);
-            Assert.Contains("Value (Codes) returned an array of type (System.UInt16[]) that was not parsed properly.", errors.Single());
+            Assert.All(errors, e => Assert.Contains("Value (Codes) returned an array of type (System.UInt16[]) that was not parsed properly.", e));
+            Assert.Equal(2, errors.Length);
         }
 
         [Fact]
@@ -83,15 +86,15 @@ namespace WinSIG.Tests
         }
 
         [Fact]
-        public void CommandsRunThroughTheShellUnlessBlocked()
+        public void CommandsRunDirectlyWithTheirArgumentsUnlessBlocked()
         {
             string[] errors = null;
             string[] lines = WinSigShared.parseForErrors(WinSigShared.parseCmdQueries(new[] {
-                new settingsXMLReader.CmdQueries { cmdToRun = "echo", arguments = "hello" },
+                new settingsXMLReader.CmdQueries { cmdToRun = "echo", arguments = "hello;there" },
                 new settingsXMLReader.CmdQueries { cmdToRun = "MsiExec", arguments = null },
                 new settingsXMLReader.CmdQueries { cmdToRun = "echo", arguments = "x & cmd" } }), ref errors);
 
-            Assert.Equal(new[] { "<parsepre>", "echo hello", "hello\n", "MsiExec ", "echo x & cmd", "</parsepre>" }, lines);
+            Assert.Equal(new[] { "<parsepre>", "echo hello;there", "hello;there\n", "MsiExec ", "echo x & cmd", "</parsepre>" }, lines);
             Assert.Contains("The process you wish to launch (MsiExec) is not permitted for use.", errors[0]);
             Assert.Contains("The process arguments you wish to use (x & cmd) are not permitted.", errors[1]);
         }
