@@ -845,8 +845,6 @@ namespace WinSIG
                 clearAllScreens();
                 //display contents of file
                 string fileName = openFileDialog1.FileName;
-                FileStream myFile = null;
-                GZipStream myDecompressedStream = null;
 
                 byte[] data;
                 // Get a UTF8 encoder (note: access this only through the static property)
@@ -855,9 +853,10 @@ namespace WinSIG
 
                 try
                 {
-                    myFile = new FileStream(fileName, FileMode.Open, FileAccess.Read);
-                    myDecompressedStream = new GZipStream(myFile, CompressionMode.Decompress, false);
-                    //read the uncompressed data into a buffer that grows as the data is read.
+                    //read the uncompressed data into a buffer that grows as the data is read; the
+                    //usings close all streams, also when the file is not valid compressed data.
+                    using (FileStream myFile = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+                    using (GZipStream myDecompressedStream = new GZipStream(myFile, CompressionMode.Decompress, false))
                     using (MemoryStream decompressedData = new MemoryStream())
                     {
                         myDecompressedStream.CopyTo(decompressedData);
@@ -871,14 +870,6 @@ namespace WinSIG
                     displayErrorOnPage(err);
                     updateStatus("Error while opening file: " + err.Message);
                     return;
-                }
-                finally
-                {
-                    //close all streams.
-                    if (myDecompressedStream != null)
-                        myDecompressedStream.Close();
-                    if (myFile != null)
-                        myFile.Close();
                 }
                 //If there was an error reading in the data we likely won't be able to split the string so
                 //we will put it under its own try statement.

@@ -676,9 +676,10 @@ namespace WinSIG.HelperClasses
                 {
                     // Since we delimit things with comma's to display it in a list, this will destory registry values that have comma's in them.
                     // To negate this, we just replace the comma with the unicode character representation, which is %44.
-                    if (node.GetValue(value) != null)
+                    object valueData = node.GetValue(value);
+                    if (valueData != null)
                     {
-                        returnString.Add(node + "," + value + "," + node.GetValue(value).ToString().Replace(",", "%44") + "," + node.GetValueKind(value));
+                        returnString.Add(node + "," + value + "," + valueData.ToString().Replace(",", "%44") + "," + node.GetValueKind(value));
                     }
                 }
             }

@@ -146,7 +146,7 @@ namespace WinSIG.HelperClasses
                                 // empty tab element written as a self-closing tag has no closing
                                 // tag and no entries, so it is not read further.
                                 if (!reader.IsEmptyElement)
-                                    readSettings(ref reader, ref settings, reader.Name);
+                                    readSettings(reader, ref settings, reader.Name);
                             }
                             else if (inMainSettings && reader.GetAttribute("enabled") == "false")
                             {
@@ -175,7 +175,7 @@ namespace WinSIG.HelperClasses
         /// </summary>
         /// <param name="reader"></param>
         /// <param name="settings"></param>
-        private static void readSettings(ref XmlTextReader reader, ref QuerySettings settings, string endElement)
+        private static void readSettings(XmlTextReader reader, ref QuerySettings settings, string endElement)
         {
             List<WmiQueries> wmiQueryList       = new List<WmiQueries>();
             List<CmdQueries> cmdToRun           = new List<CmdQueries>();
