@@ -908,17 +908,17 @@ namespace WinSIG
         {
             string toSave = "";
             toSave += "<displayTab1>\n\n";
-            toSave += systemInformationBrowser.DocumentText.ToString();
+            toSave += systemInformationBrowser.DocumentText;
             toSave += "\n\n<displayTab2>\n\n";
-            toSave += procInformationBrowser.DocumentText.ToString();
+            toSave += procInformationBrowser.DocumentText;
             toSave += "\n\n<displayTab3>\n\n";
-            toSave += regInfoBrowser.DocumentText.ToString();
+            toSave += regInfoBrowser.DocumentText;
             toSave += "\n\n<displayTab5>\n\n";
-            toSave += cmdInfoBrowser.DocumentText.ToString();
+            toSave += cmdInfoBrowser.DocumentText;
             toSave += "\n\n<displayTab4>\n\n";
-            toSave += logFileBrowser.DocumentText.ToString();
+            toSave += logFileBrowser.DocumentText;
             toSave += "\n\n<errors>\n\n";
-            toSave += errorInfoBrowser.DocumentText.ToString();
+            toSave += errorInfoBrowser.DocumentText;
             return toSave;
         }
 

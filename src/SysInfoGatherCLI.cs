@@ -79,10 +79,10 @@ namespace WinSIG
 					systemInfo += WinSigShared.convStringToHTML(returnList.ToArray());
 					break;
 				case "displayTab2":
-					processInfo += WinSigShared.convStringToHTML(returnList.ToArray().ToArray());
+					processInfo += WinSigShared.convStringToHTML(returnList.ToArray());
 					break;
 				case "displayTab3":
-					registryInfo += WinSigShared.convStringToHTML(returnList.ToArray().ToArray());
+					registryInfo += WinSigShared.convStringToHTML(returnList.ToArray());
 					break;
 				case "displayTab5":
 					commandInfo += WinSigShared.convStringToHTML(returnList.ToArray());

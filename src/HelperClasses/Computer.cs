@@ -338,7 +338,7 @@ namespace WinSIG.HelperClasses
                                  || retType.ToString().ToLower().Contains("decimal")
                                  || retType.ToString().ToLower().Contains("long")) && convIntToSize == true)
                             {
-                                returnList.Add(value + "=" + WinSigShared.bytesToSize(decimal.Parse(mo[value].ToString())).ToString());
+                                returnList.Add(value + "=" + WinSigShared.bytesToSize(decimal.Parse(mo[value].ToString())));
                             }
                             else
                             {
@@ -432,8 +432,7 @@ namespace WinSIG.HelperClasses
 
                 // Do not wait for the child process to exit before
                 // reading to the end of its redirected stream.
-                string output = process.StandardOutput.ReadToEnd();
-                stringOutput = output;
+                stringOutput = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 process.Close();
             }

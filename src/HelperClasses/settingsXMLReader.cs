@@ -330,7 +330,7 @@ namespace WinSIG.HelperClasses
             } while (reader.Name != endElement);
 
             // store our settings in our settings object
-            if (wmiQueryList.ToArray().Length > 0)
+            if (wmiQueryList.Count > 0)
             {
                 settings.wmiQueriesToRun = wmiQueryList.ToArray();
             }
@@ -338,7 +338,7 @@ namespace WinSIG.HelperClasses
             {
                 settings.wmiQueriesToRun = null;
             }
-            if (settingOptions.ToArray().Length > 0)
+            if (settingOptions.Count > 0)
             {
                 settings.coreOptions = settingOptions.ToArray();
             }
@@ -346,7 +346,7 @@ namespace WinSIG.HelperClasses
             {
                 settings.coreOptions = null;
             }
-            if (cmdToRun.ToArray().Length > 0)
+            if (cmdToRun.Count > 0)
             {
                 settings.cmdToRun = cmdToRun.ToArray();
             }
@@ -354,7 +354,7 @@ namespace WinSIG.HelperClasses
             {
                 settings.cmdToRun = null;
             }
-            if (regKeysToGet.ToArray().Length > 0)
+            if (regKeysToGet.Count > 0)
             {
                 settings.registryEntriesToGather = regKeysToGet.ToArray();
             }
@@ -362,7 +362,7 @@ namespace WinSIG.HelperClasses
             {
                 settings.registryEntriesToGather = null;
             }
-            if (logFiles.ToArray().Length > 0)
+            if (logFiles.Count > 0)
             {
                 settings.logFilesToGather = logFiles.ToArray();
             }
@@ -370,7 +370,7 @@ namespace WinSIG.HelperClasses
             {
                 settings.logFilesToGather = null;
             }
-            if (fileEnumItems.ToArray().Length > 0)
+            if (fileEnumItems.Count > 0)
             {
                 settings.fileEnumSettings = fileEnumItems.ToArray();
             }

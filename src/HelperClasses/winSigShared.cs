@@ -479,7 +479,7 @@ namespace WinSIG.HelperClasses
             {
                 return path;
             }
-            return path.Replace("%" + envVarStr + "%", envVarValue); ;
+            return path.Replace("%" + envVarStr + "%", envVarValue);
         }
         #endregion
     }
