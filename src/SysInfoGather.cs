@@ -581,8 +581,8 @@ namespace WinSIG
             initAllScreens();
             try
             {//get settings.
-                getApplicationSettings("MiscFiles/settings.xml");
-                WinSigShared.getSettingsFromFile("MiscFiles/settings.xml");
+                getApplicationSettings(WinSigShared.settingsFile);
+                WinSigShared.getSettingsFromFile(WinSigShared.settingsFile);
                 evaluateToolStripMenuItem.Visible = true;
             }
             catch (Exception err)
