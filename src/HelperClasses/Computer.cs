@@ -392,7 +392,7 @@ namespace WinSIG.HelperClasses
         /// Method to capture the output of the execution of the given program into a string. The program is started directly with the arguments,
         /// not through a command shell, and without a window, so processes that require interaction won't work.
         /// </summary>
-        /// <param name="cmdToRun">The program to run.</param>
+        /// <param name="processToStart">The program to run.</param>
         /// <returns></returns>
         public static string getCommandOutput(string processToStart, string processArguments = null)
         {
@@ -594,17 +594,17 @@ namespace WinSIG.HelperClasses
                 fs.Close();
 
             FileVersionInfo fviTemp = FileVersionInfo.GetVersionInfo(fileToOpen);
-            List<string> lstpcFile = new List<string>();
-            lstpcFile.Add("File: " + fileToOpen);
-            lstpcFile.Add("Created Time=" + fi.CreationTimeUtc);
-            lstpcFile.Add("Last Modified=" + fi.LastWriteTime);
-            lstpcFile.Add("Company=" + fviTemp.CompanyName);
-            lstpcFile.Add("Comments=" + fviTemp.Comments);
-            lstpcFile.Add("Version=" + fviTemp.FileVersion);
-            lstpcFile.Add("Size=" + WinSigShared.bytesToSize(fi.Length));
-            lstpcFile.Add("Description=" + fviTemp.FileDescription);
+            List<string> fileDetails = new List<string>();
+            fileDetails.Add("File: " + fileToOpen);
+            fileDetails.Add("Created Time=" + fi.CreationTimeUtc);
+            fileDetails.Add("Last Modified=" + fi.LastWriteTime);
+            fileDetails.Add("Company=" + fviTemp.CompanyName);
+            fileDetails.Add("Comments=" + fviTemp.Comments);
+            fileDetails.Add("Version=" + fviTemp.FileVersion);
+            fileDetails.Add("Size=" + WinSigShared.bytesToSize(fi.Length));
+            fileDetails.Add("Description=" + fviTemp.FileDescription);
 
-            return lstpcFile.ToArray();
+            return fileDetails.ToArray();
         }
 
         // Here be internal functions used to do shit.
@@ -612,7 +612,7 @@ namespace WinSIG.HelperClasses
         /// Private method to return the actual values from the registry.
         /// </summary>
         /// <param name="node">Node to query.</param>
-        /// <param name="value">Value in the node to query. ALLNODES will return all subnodes.</param>
+        /// <param name="value">Value in the node to query. ALL will return every value.</param>
         /// <returns></returns>
         private static string[] returnRegistryInformation(RegistryKey node, string value)
         {
@@ -628,8 +628,8 @@ namespace WinSIG.HelperClasses
             // Check for subkeys, and run them through this method. Otherwise we won't get the values in them.
             if (node.SubKeyCount > 0)
             {
-                string[] valNames = node.GetSubKeyNames();
-                foreach (string nodeName in valNames)
+                string[] subKeyNames = node.GetSubKeyNames();
+                foreach (string nodeName in subKeyNames)
                 {
                     using (RegistryKey subKey = node.OpenSubKey(nodeName))
                     {
